@@ -67,11 +67,11 @@ public class JigsawLocalPuzzleLoader : MonoBehaviour {
 		// PlayerPrefs returns 0 for a missing key, so a first launch starts on picture, shape and
 		// backdrop 0.
 		currentImage = PlayerPrefs.GetInt("currentImage");
-		if(currentImage > numberOfImages)
+		if(currentImage >= numberOfImages)
 			currentImage = 0;
 
 		currentPuzzle = PlayerPrefs.GetInt("currentPuzzle");
-		if(currentPuzzle > masks.Length)
+		if(currentPuzzle >= masks.Length)
 			currentPuzzle = 0;
 		
 		currentBackground = PlayerPrefs.GetInt("currentBackground");

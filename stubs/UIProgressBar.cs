@@ -1,0 +1,22 @@
+// Stand-in for NGUI's UIProgressBar: a 0..1 value whose change runs the onChange handlers.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIProgressBar : MonoBehaviour {
+	public static UIProgressBar current;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+	float mValue;
+
+	public float value {
+		get { return mValue; }
+		set {
+			float v = Mathf.Clamp01( value );
+			if( v == mValue ) return;
+			mValue = v;
+			var previous = current;
+			current = this;
+			EventDelegate.Execute( onChange );
+			current = previous;
+		}
+	}
+}
