@@ -26,6 +26,8 @@ public static class Tween
 	// Stopped tweens run OnFinal but not OnComplete.
 	public static void Stop(string tag)
 	{
+		if(ticker == null)
+			running.Clear();
 		foreach(Float tween in running.ToArray())
 		{
 			if(tween.tags.Contains(tag))
