@@ -246,7 +246,7 @@ public class JigsawLocalPuzzleLoader : MonoBehaviour {
 		if(currentBackground >= numberOfBackgrounds)
 			currentBackground=0;
 		
-		jigsaw.creator.backgroundMaterial.mainTexture = (Texture) Resources.Load("backgrounds/" + currentBackground.ToString());;
+		jigsaw.creator.backgroundMaterial.mainTexture = jigsaw.creator.backgroundTexture = (Texture2D) Resources.Load("backgrounds/" + currentBackground.ToString());
 		PlayerPrefs.SetInt("currentBackground", currentBackground);
 	}
 

@@ -121,6 +121,8 @@ namespace Jigsaw
  
 			creator.Unload();
 			touchManager.Unload();
+			// A restart shuffles a new board rather than restoring the saved one.
+			Delete();
  
 			print("starting game");
 			StartGame();

@@ -1,0 +1,129 @@
+using System.Linq;
+using Jigsaw;
+using UnityEngine;
+using Xunit;
+
+public class TouchTests : Game
+{
+	// Presses, moves and releases the mouse at board points (no pan, zoom 1: pixel = point * 50 + centre).
+	static void Drag(Vector2 from, Vector2 to)
+	{
+		foreach(var (p, held) in new[] { (from, true), (to, true), (to, true), (to, false) })
+		{
+			Input.Mouse(p.x * 50 + 512, p.y * 50 + 384, held);
+			Engine.Frame(FRAME);
+		}
+	}
+
+	static Vector3 Place(Piece piece)
+	{
+		return new Vector3(piece.cx, piece.cy) / 100;
+	}
+
+	[Fact]
+	public void TheMouseDragsJoinsPlacesTurnsPansAndZooms()
+	{
+		Start();
+		var p = jigsaw.pieces;
+		var angle = p[3].angle;
+		Drag(p[3].position, p[3].position);
+		Assert.Equal((angle + 90) % 360, p[3].angle, 3);
+		jigsaw.helpers.autorotate = true;
+		Drag(p[0].position, Vector2.zero);
+		Drag(p[1].position, new Vector2(5.4f, 0.2f));
+		Assert.Equal(0, p[0].angle);
+		Assert.Same(p[0].connectedPieces, p[1].connectedPieces);
+		Assert.Equal(5.12f, p[1].position.x, 3);
+		Assert.Contains(Engine.Objects, o => o.name == "shine");
+		Drag(Vector2.zero, Place(p[0]));
+		Run(1);
+		Assert.True(p[1].placed);
+		Assert.Same(p[1].placedMaterial, p[1].renderer.sharedMaterial);
+		Drag(new Vector2(0, 2), new Vector2(2, 2));
+		Assert.Equal(2, jigsaw.transform.localPosition.x, 3);
+		Input.Scroll(0.5f);
+		Run(2);
+		Assert.Equal(1.5f, jigsaw.transform.localScale.x, 2);
+		Assert.Equal(3, jigsaw.transform.localPosition.x, 2);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ADropJoinsOnlyANearNeighbourAndPlacesOnlyWithinConnectAngle()
+	{
+		Start();
+		var p = jigsaw.pieces;
+		var touch = jigsaw.touchManager;
+		touch.DropPieceTo(p[0], Vector3.zero, 30);
+		var beside = p[0].GetPieceConnectPosition(p[1], 0);
+		touch.DropPieceTo(p[1], beside + new Vector3(2, 0), 30);
+		Assert.Single(p[1].connectedPieces);
+		touch.DropPieceTo(p[1], beside + new Vector3(0.1f, 0.1f), 35);
+		Assert.Equal(2, p[0].connectedPieces.Count);
+		Assert.Equal(30, p[1].angle);
+		Assert.Equal(beside.y, p[1].position.y, 3);
+		jigsaw.connectAngle = 20;
+		touch.DropPieceTo(p[2], Place(p[2]), 30);
+		Assert.False(p[2].placed);
+		touch.DropPieceTo(p[2], Place(p[2]) + new Vector3(0.2f, 0), 10);
+		Assert.True(p[2].placed);
+		Assert.Equal(Place(p[2]).x, p[2].position.x, 3);
+		Assert.Equal(0, p[2].angle);
+		Assert.Same(p[2], jigsaw.sortedPieces.First.Value);
+	}
+
+	[Fact]
+	public void APressTakesTheFrontMostPieceWhoseColliderIsOn()
+	{
+		Start();
+		var p = jigsaw.pieces;
+		jigsaw.touchManager.DropPieceTo(p[0], Vector3.zero, 0);
+		jigsaw.touchManager.DropPieceTo(p[1], new Vector3(0.5f, 0), 0);
+		p[1].Bring2Front();
+		Drag(new Vector2(0.2f, 0), new Vector2(0.2f, 3));
+		Assert.Equal(3, p[1].position.y, 3);
+		Assert.Equal(0, p[0].position.y, 3);
+		p[1].collider.enabled = false;
+		Drag(new Vector2(0.2f, 1.5f), new Vector2(0.2f, -2.5f));
+		foreach(var q in p) System.Console.Error.WriteLine("DBG " + q.index + " " + q.position.x + "," + q.position.y + " a" + q.angle + " g" + q.connectedPieces.Count + " pl" + q.placed);
+		Assert.Equal(-4, p[0].position.y, 3);
+		Assert.Equal(3, p[1].position.y, 3);
+	}
+
+	[Fact]
+	public void TheLastPlacementCompletesTheBoardOnce()
+	{
+		Start();
+		var p = jigsaw.pieces;
+		for(int i = 0; i < 3; i++)
+			jigsaw.touchManager.DropPieceTo(p[i], Place(p[i]), 0);
+		Assert.False(jigsaw.finished);
+		jigsaw.touchManager.DropPieceTo(p[3], Place(p[3]), 0);
+		Assert.True(jigsaw.finished);
+		jigsaw.touchManager.DropPieceTo(p[3], Place(p[3]), 0);
+		Run(3);
+		Assert.Single(GA.events, e => e.Contains(":Completed:"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void PointOpaqueReadsTheBitUnderThePoint()
+	{
+		Start();
+		var piece = jigsaw.pieces[0];
+		piece.opaqueData = new byte[] { 2, 2, 1 };
+		Assert.True(Opaque(piece, -1, 1));
+		Assert.False(Opaque(piece, 1, 1));
+		Assert.False(Opaque(piece, -1, -1));
+		Assert.False(Opaque(piece, -3.5f, 1));
+		piece.opaqueData = null;
+		Assert.True(Opaque(piece, 1, 1));
+	}
+
+	static bool Opaque(Piece piece, float x, float y)
+	{
+		var hit = new RaycastHit();
+		hit.point = piece.transform.TransformPoint(new Vector3(x, y));
+		return piece.PointOpaque(hit);
+	}
+}
