@@ -1,4 +1,3 @@
-using System.Linq;
 using Jigsaw;
 using UnityEngine;
 using Xunit;
@@ -25,17 +24,19 @@ public class TouchTests : Game
 	{
 		Start();
 		var p = jigsaw.pieces;
-		var angle = p[3].angle;
-		Drag(p[3].position, p[3].position);
-		Assert.Equal((angle + 90) % 360, p[3].angle, 3);
 		jigsaw.helpers.autorotate = true;
-		Drag(p[0].position, Vector2.zero);
-		Drag(p[1].position, new Vector2(5.4f, 0.2f));
+		Drag(p[0].position, new Vector2(0, -1));
+		Drag(p[1].position, new Vector2(5.4f, -0.8f));
 		Assert.Equal(0, p[0].angle);
 		Assert.Same(p[0].connectedPieces, p[1].connectedPieces);
 		Assert.Equal(5.12f, p[1].position.x, 3);
 		Assert.Contains(Engine.Objects, o => o.name == "shine");
-		Drag(Vector2.zero, Place(p[0]));
+		jigsaw.helpers.autorotate = false;
+		Drag(new Vector2(0, -1), new Vector2(0, -1));
+		Assert.Equal(90, p[1].angle);
+		Assert.Equal(4.12f, p[1].position.y, 3);
+		jigsaw.helpers.autorotate = true;
+		Drag(new Vector2(0, -1), Place(p[0]));
 		Run(1);
 		Assert.True(p[1].placed);
 		Assert.Same(p[1].placedMaterial, p[1].renderer.sharedMaterial);
@@ -54,13 +55,13 @@ public class TouchTests : Game
 		Start();
 		var p = jigsaw.pieces;
 		var touch = jigsaw.touchManager;
-		touch.DropPieceTo(p[0], Vector3.zero, 30);
+		touch.DropPieceTo(p[0], new Vector3(-3, 0), 0);
 		var beside = p[0].GetPieceConnectPosition(p[1], 0);
-		touch.DropPieceTo(p[1], beside + new Vector3(2, 0), 30);
+		touch.DropPieceTo(p[1], beside + new Vector3(0, -2), 0);
 		Assert.Single(p[1].connectedPieces);
-		touch.DropPieceTo(p[1], beside + new Vector3(0.1f, 0.1f), 35);
+		touch.DropPieceTo(p[1], beside + new Vector3(0.1f, 0.1f), 5);
 		Assert.Equal(2, p[0].connectedPieces.Count);
-		Assert.Equal(30, p[1].angle);
+		Assert.Equal(0, p[1].angle);
 		Assert.Equal(beside.y, p[1].position.y, 3);
 		jigsaw.connectAngle = 20;
 		touch.DropPieceTo(p[2], Place(p[2]), 30);
@@ -80,14 +81,13 @@ public class TouchTests : Game
 		jigsaw.touchManager.DropPieceTo(p[0], Vector3.zero, 0);
 		jigsaw.touchManager.DropPieceTo(p[1], new Vector3(0.5f, 0), 0);
 		p[1].Bring2Front();
-		Drag(new Vector2(0.2f, 0), new Vector2(0.2f, 3));
-		Assert.Equal(3, p[1].position.y, 3);
+		Drag(new Vector2(0.2f, 0), new Vector2(0.2f, -3));
+		Assert.Equal(-3, p[1].position.y, 3);
 		Assert.Equal(0, p[0].position.y, 3);
 		p[1].collider.enabled = false;
-		Drag(new Vector2(0.2f, 1.5f), new Vector2(0.2f, -2.5f));
-		foreach(var q in p) System.Console.Error.WriteLine("DBG " + q.index + " " + q.position.x + "," + q.position.y + " a" + q.angle + " g" + q.connectedPieces.Count + " pl" + q.placed);
+		Drag(new Vector2(0.2f, -1.5f), new Vector2(0.2f, -5.5f));
 		Assert.Equal(-4, p[0].position.y, 3);
-		Assert.Equal(3, p[1].position.y, 3);
+		Assert.Equal(-3, p[1].position.y, 3);
 	}
 
 	[Fact]

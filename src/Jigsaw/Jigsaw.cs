@@ -148,7 +148,8 @@ namespace Jigsaw
 			// The solved board is no longer kept, so the next start shuffles it again.
 			Delete();
 
-			if (jl != null && jl.slideshow) {
+			// A slideshow's own auto-complete already moves on to the next picture and shape.
+			if (jl != null && jl.slideshow && !autocomplete) {
 				Tween.Delay(3.0f, () => { StartCoroutine("AutoComplete"); });
 			}
 		}
