@@ -2,9 +2,10 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Globalization;
+using System.Threading;
 
 /// <summary>
-/// The host's part: builds the scene, runs frames of 1/30 s and feeds them the commands read from stdin.
+/// The host's part: builds the scene, runs frames of 1/30 s in real time and feeds them the commands read from stdin.
 /// </summary>
 public static class Program
 {
@@ -14,7 +15,7 @@ public static class Program
 	{
 		int web = Array.IndexOf(args, "--web");
 		var scene = Scene.Build(web >= 0, web >= 0 ? args[web + 1] : "");
-		Engine.Frame(FRAME);
+		Frame();
 		string line;
 		while((line = Console.ReadLine()) != null)
 		{
@@ -28,6 +29,12 @@ public static class Program
 		Engine.Quit();
 	}
 
+	static void Frame()
+	{
+		Engine.Frame(FRAME);
+		Thread.Sleep((int) (FRAME * 1000));
+	}
+
 	static float Number(string word)
 	{
 		return float.Parse(word, CultureInfo.InvariantCulture);
@@ -39,19 +46,19 @@ public static class Program
 		{
 			case "down": case "move": case "up":
 				Input.Mouse(Number(words[1]), Number(words[2]), words[0] != "up");
-				Engine.Frame(FRAME);
+				Frame();
 				break;
 			case "scroll":
 				Input.Scroll(Number(words[1]));
-				Engine.Frame(FRAME);
+				Frame();
 				break;
 			case "wait":
 				for(float t = 0; t < Number(words[1]); t += FRAME)
-					Engine.Frame(FRAME);
+					Frame();
 				break;
 			case "click":
 				Click(words[1]);
-				Engine.Frame(FRAME);
+				Frame();
 				break;
 			case "look":
 				Look(scene);
