@@ -87,7 +87,6 @@ namespace UnityEngine {
 		public void SetTexture( string name, Texture value ) { textures[name] = value; }
 		public Vector2 GetTextureScale( string name ) { return scales.TryGetValue( name, out var v ) ? v : Vector2.one; }
 		public void SetTextureScale( string name, Vector2 value ) { scales[name] = value; }
-		public Vector2 GetTextureOffset( string name ) { return offsets.TryGetValue( name, out var v ) ? v : Vector2.zero; }
 		public void SetTextureOffset( string name, Vector2 value ) { offsets[name] = value; }
 	}
 

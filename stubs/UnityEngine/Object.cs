@@ -110,10 +110,6 @@ namespace UnityEngine {
 			return components.ToArray();
 		}
 
-		public void SendMessage( string method ) {
-			foreach( var m in components.OfType<MonoBehaviour>().ToList() ) m.Call( method );
-		}
-
 		internal override void Kill() {
 			foreach( var c in transform.children.ToList() ) Destroy( c.gameObject );
 			foreach( var c in components.ToList() ) c.Kill();

@@ -19,14 +19,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public int childCount {
-			get { return children.Count; }
-		}
-
-		public Transform GetChild( int index ) {
-			return children[index];
-		}
-
 		N.Matrix4x4 world {
 			get {
 				var r = localEulerAngles * Mathf.Deg2Rad;
