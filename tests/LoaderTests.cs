@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -20,15 +22,20 @@ public class LoaderTests : Game
 	}
 
 	[Fact]
-	public void AMissingInfoFileLeavesNoTitleAndNoLink()
+	public void TitlesSplitOffTheirLinkAndAMissingInfoFileLeavesNeither()
 	{
+		var alone = Path.Combine(AppContext.BaseDirectory, "Resources", "info", "3.txt");
+		File.WriteAllText(alone, "A title alone");
 		EtceteraAndroid.lastUrl = null;
 		PlayerPrefs.SetInt("currentImage", 2);
 		scene = Scene.Build();
-		loader.numberOfImages = 3;
+		loader.numberOfImages = 4;
 		Run(5);
+		File.Delete(alone);
 		Assert.Equal("Placeholder picture one ", loader.titles[0]);
 		Assert.Equal("http://127.0.0.1:8000/info/0", loader.links[0]);
+		Assert.Equal("A title alone", loader.titles[3]);
+		Assert.Null(loader.links[3]);
 		Assert.Null(loader.titles[2]);
 		Assert.False(scene.titleLabel.gameObject.activeSelf);
 		loader.openCurrentPuzzleLinkUrl();
