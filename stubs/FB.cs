@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.Json;
 using UnityEngine;
 
-public enum HttpMethod { GET, POST, DELETE }
+public enum HttpMethod { GET, POST }
 
 public class FBResult {
 	public string Text;
@@ -13,13 +13,11 @@ public class FBResult {
 }
 
 public static class FB {
-	public static bool IsInitialized;
 	public static bool IsLoggedIn;
 	public static string UserName = "Player";
 	public static Dictionary<string, int> scores = new Dictionary<string, int>();
 
 	public static void Init( Action onInitComplete ) {
-		IsInitialized = true;
 		Debug.Log( "FB: initialized" );
 		if( onInitComplete != null ) onInitComplete();
 	}

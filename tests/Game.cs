@@ -37,6 +37,17 @@ public abstract class Game : IDisposable
 			Engine.Frame(FRAME);
 	}
 
+	protected static Vector3 Place(Jigsaw.Piece piece)
+	{
+		return new Vector3(piece.cx, piece.cy) / 100;
+	}
+
+	// Drops the piece on its place at angle 0, as AutoComplete does.
+	protected void DropInPlace(Jigsaw.Piece piece)
+	{
+		jigsaw.touchManager.DropPieceTo(piece, Place(piece), 0);
+	}
+
 	protected Jigsaw.Jigsaw jigsaw { get { return scene.jigsaw; } }
 	protected JigsawLocalPuzzleLoader loader { get { return scene.loader; } }
 

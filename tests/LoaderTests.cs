@@ -64,7 +64,7 @@ public class LoaderTests : Game
 		PlayerPrefs.SetInt("bestScore1", 4);
 		Start();
 		var old = jigsaw.pieces;
-		jigsaw.touchManager.DropPieceTo(old[0], new Vector3(old[0].cx, old[0].cy) / 100, 0);
+		DropInPlace(old[0]);
 		loader.NextPuzzle();
 		Run(5);
 		Assert.True(old[0] == null && PlayerPrefs.HasKey(jigsaw.id));

@@ -15,7 +15,7 @@ public class ProgressTests : Game
 	{
 		Start();
 		var p = jigsaw.pieces;
-		jigsaw.touchManager.DropPieceTo(p[0], new Vector3(p[0].cx, p[0].cy) / 100, 0);
+		DropInPlace(p[0]);
 		Engine.Pause(true);
 		Assert.True(PlayerPrefs.HasKey(jigsaw.id));
 		Assert.False(jigsaw.changed);

@@ -8,7 +8,7 @@ public class RoundTests : Game
 	{
 		jigsaw.time = time;
 		foreach(var piece in jigsaw.pieces)
-			jigsaw.touchManager.DropPieceTo(piece, new Vector3(piece.cx, piece.cy) / 100, 0);
+			DropInPlace(piece);
 		Run(1);
 	}
 
@@ -82,7 +82,7 @@ public class RoundTests : Game
 	{
 		Start();
 		var old = jigsaw.pieces;
-		jigsaw.touchManager.DropPieceTo(old[0], new Vector3(old[0].cx, old[0].cy) / 100, 0);
+		DropInPlace(old[0]);
 		Engine.Pause(true);
 		jigsaw.Restart();
 		Assert.Equal(60, jigsaw.time);

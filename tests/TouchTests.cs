@@ -14,11 +14,6 @@ public class TouchTests : Game
 		}
 	}
 
-	static Vector3 Place(Piece piece)
-	{
-		return new Vector3(piece.cx, piece.cy) / 100;
-	}
-
 	[Fact]
 	public void TheMouseDragsJoinsPlacesTurnsPansAndZooms()
 	{
@@ -96,11 +91,11 @@ public class TouchTests : Game
 		Start();
 		var p = jigsaw.pieces;
 		for(int i = 0; i < 3; i++)
-			jigsaw.touchManager.DropPieceTo(p[i], Place(p[i]), 0);
+			DropInPlace(p[i]);
 		Assert.False(jigsaw.finished);
-		jigsaw.touchManager.DropPieceTo(p[3], Place(p[3]), 0);
+		DropInPlace(p[3]);
 		Assert.True(jigsaw.finished);
-		jigsaw.touchManager.DropPieceTo(p[3], Place(p[3]), 0);
+		DropInPlace(p[3]);
 		Run(3);
 		Assert.Single(GA.events, e => e.Contains(":Completed:"));
 		Assert.Empty(Engine.Exceptions);

@@ -54,7 +54,6 @@ namespace UnityEngine {
 			foreach( var c in coroutines.ToArray() ) if( c.due ) c.Step();
 			coroutines.RemoveAll( c => c.done );
 			foreach( var b in Behaviours( true ) ) if( b.started && b.alive ) b.Call( "LateUpdate" );
-			Input.EndFrame();
 		}
 
 		public static void Pause( bool paused ) {

@@ -38,10 +38,6 @@ namespace UnityEngine {
 			nextScroll = 0;
 		}
 
-		internal static void EndFrame() {
-			scroll = 0;
-		}
-
 		internal static void Clear() {
 			position = nextPosition = Vector3.zero;
 			held = nextHeld = down = up = false;

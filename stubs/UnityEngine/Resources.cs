@@ -22,15 +22,11 @@ namespace UnityEngine {
 			if( file == null ) return null;
 			Object o;
 			var extension = Path.GetExtension( file );
-			if( extension == ".txt" ) {
+			if( extension == ".json" && typeof( ScriptableObject ).IsAssignableFrom( type ) ) {
+				using var document = JsonDocument.Parse( File.ReadAllText( file ) );
+				o = (Object)Json.Map( type, document.RootElement );
+			} else if( extension == ".txt" || extension == ".json" ) {
 				o = new TextAsset { text = File.ReadAllText( file ) };
-			} else if( extension == ".json" ) {
-				if( typeof( ScriptableObject ).IsAssignableFrom( type ) ) {
-					using var document = JsonDocument.Parse( File.ReadAllText( file ) );
-					o = (Object)Json.Map( type, document.RootElement );
-				} else {
-					o = new TextAsset { text = File.ReadAllText( file ) };
-				}
 			} else {
 				using var stream = File.OpenRead( file );
 				o = Texture2D.Read( stream );
