@@ -60,18 +60,38 @@ public static class Program
 				Click(words[1]);
 				Frame();
 				break;
+			case "slide":
+				var slider = Named<UISlider>(words[1]);
+				if(slider != null)
+					slider.value = Number(words[2]);
+				else
+					Console.WriteLine("nothing to slide: " + words[1]);
+				Frame();
+				break;
 			case "look":
 				Look(scene);
 				break;
 			default:
-				Console.WriteLine("commands: down X Y, move X Y, up X Y, scroll D, wait S, click NAME, look, quit");
+				Console.WriteLine("commands: down X Y, move X Y, up X Y, scroll D, wait S, click NAME, slide NAME V, look, quit");
 				break;
 		}
 	}
 
-	// As a UI button would: calls the public method of the scene's component that has it.
+	// The component T on the active object named NAME, or null.
+	static T Named<T>(string name) where T : Component
+	{
+		return Engine.Objects.Where(go => go.activeInHierarchy && go.name == name).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+	}
+
+	// As a tap on a toggle flips it, or a UI button calls the public method of the scene's component that has it.
 	static void Click(string name)
 	{
+		var toggle = Named<UIToggle>(name);
+		if(toggle != null)
+		{
+			toggle.value = !toggle.value;
+			return;
+		}
 		foreach(var component in Engine.Objects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents()))
 		{
 			var method = component.GetType().GetMethod(name, Type.EmptyTypes);
@@ -86,7 +106,13 @@ public static class Program
 		Console.WriteLine("nothing to click: " + name);
 	}
 
-	// The renderer's part: says where each piece is on screen and what the labels read.
+	static string TextureName(Material material)
+	{
+		return material != null && material.mainTexture != null ? material.mainTexture.name : "none";
+	}
+
+	// The renderer's part: says where each piece is on screen, what is on the board, which panels are shown and what
+	// the labels read.
 	static void Look(Scene scene)
 	{
 		var camera = scene.camera;
@@ -101,7 +127,14 @@ public static class Program
 					(world.y - camera.transform.position.y) * pixels + Screen.height / 2, piece.angle, piece.placed, piece.connectedPieces.Count));
 			}
 		}
-		foreach(var label in new[] { scene.timer, scene.scoreLabel, scene.titleLabel, scene.scoresLabel })
+		var loader = scene.loader;
+		Console.WriteLine("board: picture " + TextureName(scene.jigsaw.creator.imageMaterial) + ", backdrop " + TextureName(scene.jigsaw.creator.backgroundMaterial)
+			+ ", menu " + (loader.toggleMenu.GetComponent<UIToggle>().value ? "open" : "closed"));
+		var panels = loader.restartButtons.Concat(new[] { loader.buttonAuto, loader.buttonMenu, loader.info, loader.timeInfo, loader.tournament,
+			scene.fbManager.loginToFacebookPanel, loader.progressBar.gameObject });
+		Console.WriteLine("shown: " + string.Join(", ", panels.Where(go => go.activeInHierarchy).Select(go => go.name))
+			+ (loader.progressBar.gameObject.activeInHierarchy ? string.Format(CultureInfo.InvariantCulture, " {0:0.00}", loader.progressBar.value) : ""));
+		foreach(var label in new[] { scene.timer, scene.scoreLabel, scene.timeLabel, scene.titleLabel, scene.scoresLabel })
 		{
 			if(label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
 				Console.WriteLine(label.name + ": " + label.text.Replace("\n", " | "));

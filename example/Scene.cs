@@ -96,7 +96,9 @@ public class Scene
 		loader.tournament = Panel("tournament", false);
 		loader.info = Panel("info");
 		loader.timeInfo = Panel("timeInfo");
+		scene.timeLabel.transform.parent = loader.timeInfo.transform;
 		loader.soundToggle = scene.soundOn;
+		EventDelegate.Add(scene.soundOn.onChange, loader.ToggleSound);
 
 		var fbManager = scene.fbManager = loader.fbManager = Add<FacebookManager>("facebook");
 		fbManager.loginToFacebookPanel = Panel("loginToFacebook");

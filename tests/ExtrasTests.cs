@@ -12,11 +12,9 @@ public class ExtrasTests : Game
 		Assert.Equal(0, scene.musicSlider.value);
 		Assert.True(scene.soundOff.value && !scene.soundOn.value);
 		scene.soundOn.value = true;
-		loader.ToggleSound();
 		Assert.Equal(0.8f, SoundManager.GetVolumeMusic());
 		Assert.Equal(1, PlayerPrefs.GetInt("SoundOn"));
 		scene.soundOn.value = false;
-		loader.ToggleSound();
 		Assert.Equal(0, SoundManager.GetVolumeSFX());
 		Assert.Equal(0, PlayerPrefs.GetInt("SoundOn", 1));
 		scene.musicSlider.value = 0.3f;

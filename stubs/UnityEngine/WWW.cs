@@ -13,8 +13,10 @@ namespace UnityEngine {
 		Texture2D _texture;
 		public string error;
 		public byte[] bytes;
+		readonly string url;
 
 		public WWW( string url ) {
+			this.url = url;
 			Task.Run( () => Get( url ) );
 		}
 
@@ -57,7 +59,10 @@ namespace UnityEngine {
 
 		public Texture2D texture {
 			get {
-				if( done && _texture == null ) _texture = Texture2D.Read( new MemoryStream( bytes ) ) ?? new Texture2D( 8, 8 );
+				if( done && _texture == null ) {
+					_texture = Texture2D.Read( new MemoryStream( bytes ) ) ?? new Texture2D( 8, 8 );
+					_texture.name = Path.GetFileNameWithoutExtension( url );
+				}
 				return _texture;
 			}
 		}
