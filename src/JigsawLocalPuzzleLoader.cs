@@ -56,6 +56,8 @@ public class JigsawLocalPuzzleLoader : MonoBehaviour {
 
 	public MediaPlayerCtrl mediaPlayer;
 
+	int downloads;
+
 	// Use this for initialization
 	void Start () {
 
@@ -330,6 +332,12 @@ public class JigsawLocalPuzzleLoader : MonoBehaviour {
 				
 	
 				AssetBundle bundle = www.assetBundle;
+				// A failed download is only logged; with no shape, no game starts.
+				if(bundle == null)
+				{
+					Debug.Log(www.error);
+					yield break;
+				}
 				UnityEngine.Object[] objects = bundle.LoadAll();
 				foreach(UnityEngine.Object obj in objects)
 				{					
@@ -341,6 +349,7 @@ public class JigsawLocalPuzzleLoader : MonoBehaviour {
 						masks[currentPuzzle] = obj as JigsawMask;
 					}
 				}			
+				bundle.Unload(false);
 			}
 			else
 			{
@@ -414,18 +423,19 @@ public class JigsawLocalPuzzleLoader : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Shows the shared progress bar while the download runs and hides it when the download is
-	/// done.
+	/// Shows the shared progress bar while downloads run and hides it when the last one is done.
 	/// </summary>
 	IEnumerator UpdateProgressBar(WWW www)
 	{
+		downloads++;
 		progressBar.gameObject.SetActive(true);
 		while(!www.isDone)
 		{
 			progressBar.value = www.progress;
 			yield return null; 
 		}
-		progressBar.gameObject.SetActive(false);		
+		if(--downloads == 0)
+			progressBar.gameObject.SetActive(false);		
 	}
 	
 	

@@ -23,6 +23,13 @@ public class ExtrasTests : Game
 		Assert.Equal(0.6f, SoundManager.GetVolumeSFX());
 		Assert.Equal(0.3f, PlayerPrefs.GetFloat("MusicVolume"));
 		Assert.Equal(0.6f, PlayerPrefs.GetFloat("SoundVolume"));
+		// The next start with the sound on brings back the sliders' levels.
+		scene.soundOn.value = true;
+		Engine.Quit();
+		Engine.Reset();
+		Start();
+		Assert.Equal(0.3f, scene.musicSlider.value);
+		Assert.Equal(0.6f, scene.soundSlider.value);
 	}
 
 	[Fact]

@@ -52,6 +52,7 @@ public class LoaderTests : Game
 		Assert.Equal(1, PlayerPrefs.GetInt("currentImage"));
 		Assert.Equal("1", jigsaw.image.name);
 		Assert.Same(jigsaw.image, jigsaw.creator.pieceMaterials[0].mainTexture);
+		Assert.Same(jigsaw.image, jigsaw.creator.piecePlacedTransformMaterials[0].mainTexture);
 		loader.NextImage();
 		Run(1);
 		Assert.Equal(0, PlayerPrefs.GetInt("currentImage"));

@@ -84,6 +84,11 @@ public class MenuTests : Game
 		Assert.Equal(1, Everyplay.SharedInstance.metadata["level"]);
 		Assert.False(loader.slideshow || loader.timeInfo.activeSelf);
 		Assert.True(loader.buttonMenu.activeSelf && loader.info.activeSelf);
+		// Started late in a round, the slideshow solves the board once and changes the picture once.
+		Run(11);
+		loader.enableSlideshow();
+		Run(8);
+		Assert.Equal(0, loader.currentImage);
 		Assert.Empty(Engine.Exceptions);
 	}
 

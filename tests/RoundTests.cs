@@ -92,6 +92,12 @@ public class RoundTests : Game
 		Assert.True(Shuffled());
 		Assert.True(loader.restartButtons[0].activeSelf);
 		Assert.InRange(jigsaw.time, 55, 57);
+		// Laid out without the animation, the board is shuffled at once and the restart button still comes back.
+		jigsaw.randomizePieces.animate = false;
+		jigsaw.Restart();
+		Assert.True(Shuffled());
+		Run(1.1f);
+		Assert.True(loader.restartButtons[0].activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
 

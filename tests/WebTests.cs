@@ -72,6 +72,14 @@ public class WebTests : Game, IDisposable
 		RunUntil(() => jigsaw.image != first);
 		Assert.Equal(1024, jigsaw.image.width);
 		Assert.Same(jigsaw.image, jigsaw.creator.pieceMaterials[0].mainTexture);
+		// A shape that fails to download is logged, and no game starts without it.
+		loader.masks = new JigsawMask[3];
+		loader.currentPuzzle = 1;
+		loader.NextPuzzle();
+		Run(0.1f);
+		RunUntil(() => !loader.progressBar.gameObject.activeSelf);
+		Run(0.1f);
+		Assert.Null(jigsaw.mask);
 		Assert.Empty(Engine.Exceptions);
 	}
 

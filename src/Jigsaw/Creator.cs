@@ -71,6 +71,7 @@ namespace Jigsaw {
 				for( int i = 0; i < jigsaw.mask.atlasTextures.Length; i++ ) {
 					pieceMaterials[i].mainTexture = newImage;
 					clippedPieceMaterials[i].mainTexture = newImage;
+					piecePlacedTransformMaterials[i].mainTexture = newImage;
 					piecePlacedMaterials[i].mainTexture = newImage;
 				}
 			}

@@ -271,6 +271,10 @@ namespace Jigsaw
 		}
 
 		private IEnumerator AutoComplete() {
+			// Only one auto-complete runs at a time; StartGame clears the flag for the next board.
+			if (autocomplete) {
+				yield break;
+			}
 			autocomplete = true;
 			if (jl != null) {
 				jl.EnableRestart(false);

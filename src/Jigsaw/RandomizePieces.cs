@@ -35,9 +35,12 @@ namespace Jigsaw
 			pieces = new Piece[jigsaw.pieces.Length];
 			Array.Copy(jigsaw.pieces, pieces, jigsaw.pieces.Length);
 			for(int t=0;t<4;t++) {
-				// A comparer returning random results shuffles the copy roughly; the four passes
-				// mix it further, and the order sets where each piece lands.
-				Array.Sort(pieces, delegate(Piece x, Piece y) { return UnityEngine.Random.Range(-1, 2); });
+				// Each pass swaps every piece with a random one at or before it; the order sets
+				// where each piece lands.
+				for(int i=pieces.Length-1;i>0;i--) {
+					int j = UnityEngine.Random.Range(0, i + 1);
+					Piece swap = pieces[i]; pieces[i] = pieces[j]; pieces[j] = swap;
+				}
 			}			
 
 			table = new bool[1024, 1024];
@@ -77,7 +80,7 @@ namespace Jigsaw
 			}	}
 #endregion
 			if(!blindProcess) {
-				if (animate && onComplete != null) {
+				if (onComplete != null) {
 					Tween.Delay(completionTime, onComplete)
 						.Tags("jigsaw-game")
 						.Start();

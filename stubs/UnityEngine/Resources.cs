@@ -72,6 +72,11 @@ namespace UnityEngine {
 			} ).ToArray();
 		}
 
+		// The objects loaded from the bundle stay; only its data is dropped.
+		public void Unload( bool unloadAllLoadedObjects ) {
+			data = null;
+		}
+
 		static Type FindType( string name ) {
 			foreach( var a in AppDomain.CurrentDomain.GetAssemblies() ) {
 				try {
