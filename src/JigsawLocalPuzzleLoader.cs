@@ -118,11 +118,10 @@ public class JigsawLocalPuzzleLoader : MonoBehaviour {
 				str = data.text;
 				if(!string.IsNullOrEmpty(str))
 				{
-					string[] result;
 					// The pattern has capture groups, so Regex.Split puts captured text into the
 					// result. Index 1 is the whole first link, and later entries are its inner
 					// groups.
-					result = Regex.Split(str, "((mailto\\:|(news|(ht|f)tp(s?))\\://){1}\\S+)");
+					string[] result = Regex.Split(str, "((mailto\\:|(news|(ht|f)tp(s?))\\://){1}\\S+)");
 					if(result.Length > 1)
 					{
 						links[i] = result[1];

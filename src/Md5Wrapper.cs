@@ -12,8 +12,7 @@ public static class MD5Wrapper
 	{
 		UTF8Encoding utf8encoding = new UTF8Encoding();
 		byte[] bytes = utf8encoding.GetBytes(strToEncrypt);
-		MD5CryptoServiceProvider md5CryptoServiceProvider;
-		md5CryptoServiceProvider = new MD5CryptoServiceProvider();
+		MD5CryptoServiceProvider md5CryptoServiceProvider = new MD5CryptoServiceProvider();
 		byte[] array = md5CryptoServiceProvider.ComputeHash(bytes);
 		string text = string.Empty;
 		for (int i = 0; i < array.Length; i++)

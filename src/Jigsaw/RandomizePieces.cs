@@ -106,7 +106,7 @@ namespace Jigsaw
 			int d = (int)(-sizeY / 2f + offsetY);		// нижняя сторона детали
 			int u = (int)(+sizeY / 2f + offsetY);		// верхняя сторона детали
 			
-			float ang;	ang = randomAngle ? UnityEngine.Random.Range(-180, 180) : 0;
+			float ang = randomAngle ? UnityEngine.Random.Range(-180, 180) : 0;
 
 			while (true)
 			{
