@@ -327,8 +327,8 @@ namespace Jigsaw {
 			// Flags are cleared each pass so that every group gets its depth again.
 			Array.Clear( alreadySorted, 0, jigsaw.pieces.Length );
 			var z = 0f;
-			// Walks the list in order with z falling by 0.00001 per entry. A whole group takes the
-			// z of its first member found, so joined pieces stay on one layer.
+			// Walks the list in order with z falling by PIECES_SORT_STEP per entry. A whole group
+			// takes the z of its first member found, so joined pieces stay on one layer.
 			foreach( var piece in jigsaw.sortedPieces ) {
 				// Pieces at z -0.1 or lower are not reordered and keep their depth.
 				if( piece.position.z > -0.1f ) {
@@ -340,7 +340,7 @@ namespace Jigsaw {
 						} );
 					}
 				}
-				z -= 0.00001f;
+				z -= Jigsaw.PIECES_SORT_STEP;
 			}
 		}
 

@@ -393,7 +393,7 @@ namespace Jigsaw {
 				shadow.renderer.enabled = false;
 			} else {
 				// The shadow sits behind all pieces; too small a value falls back to 0.01.
-				float shadowZ = -0.00001f * jigsaw.pieces.Length - position.z;
+				float shadowZ = -Jigsaw.PIECES_SORT_STEP * jigsaw.pieces.Length - position.z;
 
 				shadow.localPosition = new Vector3( 0, 0, shadowZ < 0.00001f ? 0.01f : shadowZ );
 				shadow.renderer.enabled = true;
