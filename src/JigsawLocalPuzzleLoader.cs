@@ -397,7 +397,7 @@ public class JigsawLocalPuzzleLoader : MonoBehaviour {
 			{
 				print ("tex not found!");
 			}
-			jigsaw.image = tex; // the origianl image
+			jigsaw.image = tex; // the original image
 			jigsaw.creator.SetImage(tex);
 		}
 

@@ -256,7 +256,6 @@ namespace Jigsaw {
 				var boxCollider = gameObject.AddComponent<BoxCollider>();
 				// A new BoxCollider fits the mesh bounds, so size and centre here follow the piece
 				// mesh.
-				boxCollider.size = boxCollider.size;
 				boxCollider.isTrigger = true;
 				piece.colliderCenter = boxCollider.center;
 				piece.colliderSize = boxCollider.size;
@@ -359,9 +358,9 @@ namespace Jigsaw {
 
 		private Mesh CreatePlane( string name, float width, float height, float z, Material material ) {
 			var halfWidth = width / 2;
-			var helfHeight = height / 2;
+			var halfHeight = height / 2;
 			var planeMesh = new Mesh() {
-				vertices = new[] { new Vector3( -halfWidth, -helfHeight, z ), new Vector3( halfWidth, -helfHeight, z ), new Vector3( halfWidth, helfHeight, z ), new Vector3( -halfWidth, helfHeight, z ) },
+				vertices = new[] { new Vector3( -halfWidth, -halfHeight, z ), new Vector3( halfWidth, -halfHeight, z ), new Vector3( halfWidth, halfHeight, z ), new Vector3( -halfWidth, halfHeight, z ) },
 				triangles = new[] { 1, 0, 2, 2, 0, 3 }
 			};
 			var uv = new[] { new Vector2( 0, 0 ), new Vector2( 1, 0 ), new Vector2( 1, 1 ), new Vector2( 0, 1 ) };
@@ -373,21 +372,21 @@ namespace Jigsaw {
 
 		private Mesh CreateBorder( float z, Material material ) {
 			var halfWidth = jigsaw.mask.width / 200f;
-			var helfHeight = jigsaw.mask.height / 200f;
+			var halfHeight = jigsaw.mask.height / 200f;
 			// Border and edge widths grow with mask width, measured against a 1024 wide mask.
 			var borderWidth = 0.05f * jigsaw.mask.width / 1024.0f;
 			var edgeWidth = 0.03f * jigsaw.mask.width / 1024.0f;
 			var borderMesh = new Mesh();
 			var vertices = new Vector3[16];
 			var uv = new Vector2[16];
-			vertices[0] = new Vector3( -halfWidth - borderWidth, -helfHeight - borderWidth, z );
-			vertices[1] = new Vector3( -halfWidth + edgeWidth, -helfHeight - borderWidth, z );
-			vertices[2] = new Vector3( halfWidth - edgeWidth, -helfHeight - borderWidth, z );
-			vertices[3] = new Vector3( halfWidth + borderWidth, -helfHeight - borderWidth, z );
-			vertices[4] = new Vector3( -halfWidth - borderWidth, -helfHeight + edgeWidth, z );
-			vertices[5] = new Vector3( -halfWidth + edgeWidth, -helfHeight + edgeWidth, z );
-			vertices[6] = new Vector3( halfWidth - edgeWidth, -helfHeight + edgeWidth, z );
-			vertices[7] = new Vector3( halfWidth + borderWidth, -helfHeight + edgeWidth, z );
+			vertices[0] = new Vector3( -halfWidth - borderWidth, -halfHeight - borderWidth, z );
+			vertices[1] = new Vector3( -halfWidth + edgeWidth, -halfHeight - borderWidth, z );
+			vertices[2] = new Vector3( halfWidth - edgeWidth, -halfHeight - borderWidth, z );
+			vertices[3] = new Vector3( halfWidth + borderWidth, -halfHeight - borderWidth, z );
+			vertices[4] = new Vector3( -halfWidth - borderWidth, -halfHeight + edgeWidth, z );
+			vertices[5] = new Vector3( -halfWidth + edgeWidth, -halfHeight + edgeWidth, z );
+			vertices[6] = new Vector3( halfWidth - edgeWidth, -halfHeight + edgeWidth, z );
+			vertices[7] = new Vector3( halfWidth + borderWidth, -halfHeight + edgeWidth, z );
 			uv[0] = new Vector2( 0, 0 );
 			uv[1] = new Vector2( 0.5f, 0 );
 			uv[2] = new Vector2( 0.5f, 0 );
@@ -399,9 +398,9 @@ namespace Jigsaw {
 			// The top eight vertices mirror the bottom ones in y, and their uv v values are
 			// flipped to match.
 			for( int i = 0; i < 8; i++ ) {
-				var vertix = vertices[i];
-				vertix.y = -vertix.y;
-				vertices[i + 8] = vertix;
+				var vertex = vertices[i];
+				vertex.y = -vertex.y;
+				vertices[i + 8] = vertex;
 				var uvi = uv[i];
 				uvi.y = 1 - uvi.y;
 				uv[i + 8] = uvi;
