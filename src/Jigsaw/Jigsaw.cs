@@ -16,7 +16,7 @@ namespace Jigsaw
 		public JigsawMask mask;
 		public string id;
  
-		[RangeAttribute(0, 180)]
+		[Range(0, 180)]
 		public float connectAngle = 90;
 		public bool saveProgress = true;
 		[System.Serializable]
@@ -166,7 +166,6 @@ namespace Jigsaw
 					time = 0;
 				}
 				score = score + 1;
-				var minutes = Mathf.Floor(time / 60);
 				var seconds = time % 60;
 				timer.text = string.Format("\uf017 {0:0}", seconds);
 				timer.UpdateNGUIText();
@@ -237,7 +236,6 @@ namespace Jigsaw
 				}
 			}
 
-			var minutes = Mathf.Floor(time / 60);
 			var seconds = time % 60;
 			timer.text = string.Format("\uf017 {0:0}", seconds);
 			timer.UpdateNGUIText();

@@ -94,7 +94,6 @@ namespace Jigsaw
 		
 
 		float PutPiece(Piece piece, bool randomAngle, bool blind) {
-#region ANALIZED
 			Bounds bounds = piece.pieceMesh.bounds;
 			float offsetX = bounds.center.x * 100;		// смещение x
 			float offsetY = bounds.center.y * 100;		// смещение y
@@ -238,7 +237,6 @@ namespace Jigsaw
 					r += 8;
 				}
 			}
-#endregion
 		}
 
 		void Set(int x, int y) {
